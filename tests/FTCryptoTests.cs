@@ -9,7 +9,7 @@ namespace FT.Crypto.Tests
 {
     public class FTCryptoTests
     {
-        static readonly byte[] Bytes = { 1, 2, 3, 250, 0, 7 };
+        internal static readonly byte[] Bytes = { 1, 2, 3, 250, 0, 7 };
 
         [Fact]
         public void FtModePassesTextAndBytesThrough()
@@ -77,8 +77,6 @@ namespace FT.Crypto.Tests
     // ClsXceedZipStatic and the Licensed switch are process-wide, so every XceedZip test stays in this one class.
     public class XceedZipTests
     {
-        static readonly byte[] Bytes = { 1, 2, 3, 250, 0, 7 };
-
         [Fact]
         public void LockedStandInGivesNull()
         {
@@ -94,7 +92,7 @@ namespace FT.Crypto.Tests
             byte[] packed = crypto.Compress("xceed text");
             Assert.NotEqual(Encoding.ASCII.GetBytes("xceed text"), packed);
             Assert.Equal("xceed text", crypto.UnCompress(packed));
-            Assert.Equal(Bytes, crypto.UnCompress(crypto.Compress(Bytes), true));
+            Assert.Equal(FTCryptoTests.Bytes, crypto.UnCompress(crypto.Compress(FTCryptoTests.Bytes), true));
         }
 
         [Fact]
