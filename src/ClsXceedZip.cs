@@ -84,7 +84,7 @@ namespace FT.Crypto
                 {
 
                     XCeedCompDB.License("XCEED-LICENSE-KEY-1");
-                    XCeedCompDB.Uncompress(ref vSource, out vDest, true);
+                    XCeedCompDB.Compress(ref vSource, out vDest, true);
                     if (vDest == null)
                     {
                         XCeedCompDB.Compress(ref vSource, out vDest, true);

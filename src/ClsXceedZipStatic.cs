@@ -34,6 +34,7 @@ namespace FT.Crypto
                 lock (XCeedCompDB)
                 {
                     XCeedCompDB.License("XCEED-LICENSE-KEY-1");
+                    sEncrpytionPassword = "ENCRYPTION-PASSWORD-1";
                     XCeedCompDB.EncryptionPassword = sEncrpytionPassword;
                     XCeedCompDB.Uncompress(ref vSource, out vDest, true);
                     if (vDest == null)
@@ -83,7 +84,7 @@ namespace FT.Crypto
                 {
 
                     XCeedCompDB.License("XCEED-LICENSE-KEY-1");
-                    XCeedCompDB.Uncompress(ref vSource, out vDest, true);
+                    XCeedCompDB.Compress(ref vSource, out vDest, true);
                     if (vDest == null)
                     {
                         XCeedCompDB.Compress(ref vSource, out vDest, true);

@@ -24,11 +24,11 @@ namespace FT.Crypto
 				{
 					switch (imode) 
 					{
-						case CryptoMode.FT:dbdata = ASCIIEncoding.ASCII.GetBytes(str);
+						case CryptoMode.FT:dbdata = Encoding.UTF8.GetBytes(str);
 							break;
-						case CryptoMode.XceedZip:dbdata = ClsXceedZipStatic.CompressData(ASCIIEncoding.ASCII.GetBytes(str));
+						case CryptoMode.XceedZip:dbdata = ClsXceedZipStatic.CompressData(Encoding.UTF8.GetBytes(str));
 							break;
-						case CryptoMode.ZLib:dbdata = ZLibCompressionObject.CompressData(ASCIIEncoding.ASCII.GetBytes(str));
+						case CryptoMode.ZLib:dbdata = ZLibCompressionObject.CompressData(Encoding.UTF8.GetBytes(str));
 							break;
 					}
 				}
@@ -74,16 +74,16 @@ namespace FT.Crypto
 				{
 					switch (imode) 
 					{
-						case CryptoMode.FT:str = ASCIIEncoding.ASCII.GetString(data);
+						case CryptoMode.FT:str = Encoding.UTF8.GetString(data);
 							break;
 						case CryptoMode.XceedZip:
 							ClsXceedZip cls = new ClsXceedZip();
 							byte[] dbtempdata = cls.UnCompressData(data);
-							str = ASCIIEncoding.ASCII.GetString(dbtempdata);
+							str = Encoding.UTF8.GetString(dbtempdata);
 							break;
 						case CryptoMode.ZLib:
 							byte[] dbdata = ZLibCompressionObject.UnCompressData(data);
-							str=System.Text.ASCIIEncoding.ASCII.GetString(dbdata);
+							str=System.Text.Encoding.UTF8.GetString(dbdata);
 							break;
 							
 					}
@@ -196,7 +196,7 @@ namespace FT.Crypto
             {
 
                     byte[] dbtempdata = ClsXceedZipStatic.UnCompressData(data);
-                    str = ASCIIEncoding.ASCII.GetString(dbtempdata);
+                    str = Encoding.UTF8.GetString(dbtempdata);
                 
 
             }

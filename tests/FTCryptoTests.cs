@@ -125,6 +125,13 @@ namespace FT.Crypto.Tests
             byte[] xceed = FTCrypto.ConvertToFormat(data, FTCrypto.CryptoMode.FT, FTCrypto.CryptoMode.XceedZip);
             Assert.Equal("converted data", FTCrypto.UnCompressDataXceedZip(xceed));
             Assert.Equal(data, FTCrypto.UnCompressDataXceedZip(xceed, true));
+
+            // Every call tries the first password again, not only the first call in the process.
+            object source = data;
+            object dest;
+            new XceedZipLib.XceedCompressionClass { EncryptionPassword = "ENCRYPTION-PASSWORD-1" }.Compress(ref source, out dest, true);
+            Assert.Equal(data, FTCrypto.UnCompressDataXceedZip((byte[])dest, true));
+            Assert.Equal(data, FTCrypto.UnCompressDataXceedZip((byte[])dest, true));
         }
     }
 }
