@@ -5,7 +5,7 @@ namespace FT.Crypto
     internal static class ClsXceedZipStatic
     {
         static XceedZipLib.XceedCompressionClass XCeedCompDB;
-        static string sEncrpytionPassword="ENCRYPTION-PASSWORD-1";
+        static string sEncryptionPassword="ENCRYPTION-PASSWORD-1";
         static ClsXceedZipStatic()
         {
             try
@@ -34,28 +34,28 @@ namespace FT.Crypto
                 lock (XCeedCompDB)
                 {
                     XCeedCompDB.License("XCEED-LICENSE-KEY-1");
-                    sEncrpytionPassword = "ENCRYPTION-PASSWORD-1";
-                    XCeedCompDB.EncryptionPassword = sEncrpytionPassword;
+                    sEncryptionPassword = "ENCRYPTION-PASSWORD-1";
+                    XCeedCompDB.EncryptionPassword = sEncryptionPassword;
                     XCeedCompDB.Uncompress(ref vSource, out vDest, true);
                     if (vDest == null)
                     {
-                        sEncrpytionPassword = "ENCRYPTION-PASSWORD-2";
-                        XCeedCompDB.EncryptionPassword = sEncrpytionPassword;
+                        sEncryptionPassword = "ENCRYPTION-PASSWORD-2";
+                        XCeedCompDB.EncryptionPassword = sEncryptionPassword;
                         XCeedCompDB.Uncompress(ref vSource, out vDest, true);
                     }
 
-                    sEncrpytionPassword = "ENCRYPTION-PASSWORD-2";
+                    sEncryptionPassword = "ENCRYPTION-PASSWORD-2";
                     if (vDest == null)
                     {
                         XCeedCompDB.License("XCEED-LICENSE-KEY-2");
-                        XCeedCompDB.EncryptionPassword = sEncrpytionPassword;
+                        XCeedCompDB.EncryptionPassword = sEncryptionPassword;
                         XCeedCompDB.Uncompress(ref vSource, out vDest, true);
                     }
 
                     if (vDest == null)
                     {
                         XCeedCompDB.License("XCEED-LICENSE-KEY-3");
-                        XCeedCompDB.EncryptionPassword = sEncrpytionPassword;
+                        XCeedCompDB.EncryptionPassword = sEncryptionPassword;
                         XCeedCompDB.Uncompress(ref vSource, out vDest, true);
                     }
                 }
