@@ -167,9 +167,9 @@ namespace FT.Crypto
                 byte[] KeyToSend = new byte[bKey.Length];
                 Buffer.BlockCopy(bKey, 0, KeyToSend, 0, KeyToSend.Length);
 
-                if (bDataToSend.Length % 8 != 0)
+                if (bDataToSend.Length % ENCRYPTION_LENGTH != 0)
                 {
-                    byte[] ActualDataTransfer = new byte[bDataToSend.Length + (8 - (bDataToSend.Length % 8))];
+                    byte[] ActualDataTransfer = new byte[bDataToSend.Length + (ENCRYPTION_LENGTH - (bDataToSend.Length % ENCRYPTION_LENGTH))];
                     Buffer.BlockCopy(bDataToSend, 0, ActualDataTransfer, 0, bDataToSend.Length);
                     bDataToSend = ActualDataTransfer;
                 }
