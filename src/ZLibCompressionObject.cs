@@ -107,12 +107,9 @@ namespace FT.Crypto
 			
 			err = stream.inflateEnd();
 
-			byte[] sbRetVal = sbUncomprData;
-			sbUncomprData = null;
-			
 			stream.free();
 
-			return sbRetVal;
+			return sbUncomprData;
 		}
 
         /// <summary>
@@ -178,7 +175,6 @@ namespace FT.Crypto
 
 
             byte[] RetData = new byte[bDataToSend.Length];
-            (bDataToSend.Length).ToString();
             Buffer.BlockCopy(bDataToSend, 0, RetData, 0, bDataToSend.Length);
 
             return RetData;
